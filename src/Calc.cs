@@ -154,9 +154,9 @@ namespace Webcaster {
                         if (mults.CharAt(0) == 'X') mults = jQuery.Select("input[name='mult" + Number.ParseInt(mults.Substr(1)) + "']").GetValue().Trim();
                         var txt = jel.GetAttribute("title");
                         double hrs = Number.ParseFloat(jQuery.Select("input[name='val" + val + "']").GetValue());
-                        // An empty multiplier field parses to NaN, which makes the whole total
-                        // NaN.
-                        double m = Number.ParseFloat(mults ?? "0");
+                        // An empty multiplier field counts as 0, so the other items keep their
+                        // price.
+                        double m = Number.ParseFloat(String.IsNullOrEmpty(mults) ? "0" : mults);
                         var total = hrs * m;
                         min += total;
                         QData.items[id] = new List<object>(id, m, hrs, txt);
@@ -229,7 +229,7 @@ namespace Webcaster {
                 .AddFn(Surface.SpinnerOn)
                 .AddAw(SendTheMailAw)
                 .AddFn(Surface.SpinnerOff)
-                .AddAw(Pop.OkAw, string.Format("Hi {0}<br><br>Your inquiry has been sent. You will be contacted soon.", HtmlEncode(QData.name)))
+                .AddAw(aw => Pop.OkAw(aw, string.Format("Hi {0}<br><br>Your inquiry has been sent. You will be contacted soon.", HtmlEncode(QData.name))))
                 .Commit();
         }
 
@@ -267,7 +267,7 @@ namespace Webcaster {
             r += string.Format("<div>phone: {0}</div>", HtmlEncode(QData.phone));
             r += string.Format("<div>cc: {0}</div>", QData.cc ? "true" : "false");
             r += string.Format("<pre>{0}</pre>", HtmlEncode(QData.message));
-            r += GenerateTable().GetHtml();
+            r += jQuery.FromHtml("<div/>").Append(GenerateTable()).GetHtml();
             return r;
         }
 
@@ -293,7 +293,7 @@ namespace Webcaster {
         /// Created as a plain script object so keys can be removed with DeleteField and the object
         /// can be passed between frames.
         /// </summary>
-        public Dictionary<string, List<object>> items = (Dictionary<string, List<object>>)(object)new Dictionary();
+        public Dictionary<string, List<object>> items = new Dictionary<string, List<object>>();
         public string name;
         public string email;
         public string phone;
