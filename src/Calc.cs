@@ -114,17 +114,17 @@ namespace Webcaster {
         static Calc() {
             jQuery.OnDocumentReady(() => {
                 if (jQuery.Select("#Quote").Length > 0) {
-                    jQuery.FromObject((object)Window.Parent).On("scroll", delegate(jQueryEvent e) {
+                    jQuery.FromObject(Window.Parent).On("scroll", delegate(jQueryEvent e) {
                         // Stop(true) drops queued animations so rapid scrolling does not build up
                         // a backlog of moves.
-                        jQuery.Select("#Quote").Stop(true).Animate(new Dictionary("margin-top", jQuery.FromObject((object)Window.Parent).GetScrollTop()));
+                        jQuery.Select("#Quote").Stop(true).Animate(new Dictionary("margin-top", jQuery.FromObject(Window.Parent).GetScrollTop()));
                     });
                     jQuery.Select(".section").On("click", delegate(jQueryEvent e) {
                         var el = jQuery.FromElement(e.Target);
                         int top = el.Closest(".section").GetOffset().Top;
                         jQuery.Select("#Quote").Stop(true).Animate(new Dictionary("margin-top", top));
                     });
-                    jQuery.Select("#Quote").Stop(true).Animate(new Dictionary("margin-top", jQuery.FromObject((object)Window.Parent).GetScrollTop()));
+                    jQuery.Select("#Quote").Stop(true).Animate(new Dictionary("margin-top", jQuery.FromObject(Window.Parent).GetScrollTop()));
                 }
 
                 // Styles are registered in both pages because the inquiry popup is built in the
@@ -169,8 +169,8 @@ namespace Webcaster {
                 }
 
                 // The summed hours are priced at both hourly rates; 10 hours gives 460 and 550.
-                QData.min = (int)Math.Round(min * MinRate);
-                QData.max = (int)Math.Round(min * MaxRate);
+                QData.min = Math.Round(min * MinRate);
+                QData.max = Math.Round(min * MaxRate);
                 // build output
                 jQuery.Select("#TheQuote").Html(string.Format("${0} - ${1}", QData.min, QData.max));
             });
@@ -204,7 +204,7 @@ namespace Webcaster {
                     // marks the bad fields. The "flagged" marks from the previous attempt are
                     // cleared first.
                     po.OkFn = (e) => {
-                        ((jQueryObject)po.Pop.Element).Find(".flagged").RemoveClass("flagged");
+                        po.Pop.Element.Find(".flagged").RemoveClass("flagged");
                         QData.name = jQuery.Select("#name").GetValue().Trim();
                         QData.email = jQuery.Select("#email").GetValue().Trim();
                         QData.phone = jQuery.Select("#phone").GetValue().Trim();
