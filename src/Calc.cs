@@ -139,8 +139,7 @@ namespace Webcaster {
                 // get selected elements
                 QData.items.Clear();
                 var min = 0d;
-                var selected = (List<Element>)(object)jQuery.Select("input[type='radio'],input[type='checkbox']");
-                foreach (var el in (Element[])(Array)selected) {
+                foreach (var el in jQuery.Select("input[type='radio'],input[type='checkbox']").GetElements()) {
                     var jel = jQuery.FromElement(el);
                     // Each option's value attribute is its item number, which links it to the
                     // hidden inputs valN (hours) and multN (multiplier).

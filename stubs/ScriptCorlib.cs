@@ -16,18 +16,14 @@ namespace System.Runtime.CompilerServices {
 }
 
 public class List<T> {
-    protected readonly T[] Items;
+    private readonly T[] _items;
 
     public List(params T[] items) {
-        Items = items;
+        _items = items;
     }
 
     public T this[int index] {
-        get { return Items[index]; }
-    }
-
-    public static explicit operator Array(List<T> list) {
-        return list.Items;
+        get { return _items[index]; }
     }
 }
 

@@ -62,23 +62,29 @@ namespace jQueryApi {
         }
     }
 
-    public class jQueryObject : global::List<Element> {
+    public class jQueryObject {
+        private readonly Element[] _elements;
         private readonly Window _window;
 
-        public jQueryObject(IEnumerable<IElement> nodes, Window window = null) : base(nodes.Distinct().Select(n => new Element(n)).ToArray()) {
+        public jQueryObject(IEnumerable<IElement> nodes, Window window = null) {
+            _elements = nodes.Distinct().Select(n => new Element(n)).ToArray();
             _window = window;
         }
 
         private IEnumerable<IElement> Nodes {
-            get { return Items.Select(e => e.Node); }
+            get { return _elements.Select(e => e.Node); }
         }
 
         private IElement First {
             get { return Nodes.FirstOrDefault(); }
         }
 
+        public Element[] GetElements() {
+            return _elements;
+        }
+
         public int Length {
-            get { return Items.Length; }
+            get { return _elements.Length; }
         }
 
         public jQueryObject Stop(bool clearQueue) {
