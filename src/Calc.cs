@@ -138,7 +138,7 @@ namespace Webcaster {
             Snsb.Defer(() => {
                 // get selected elements
                 QData.items.Clear();
-                var min = 0d;
+                var hours = 0d;
                 foreach (var el in jQuery.Select("input[type='radio'],input[type='checkbox']").GetElements()) {
                     var jel = jQuery.FromElement(el);
                     // Each option's value attribute is its item number, which links it to the
@@ -146,8 +146,7 @@ namespace Webcaster {
                     var val = Number.ParseInt(jel.GetAttribute("value"));
                     string id = "WS" + val;
                     if (jel.Is(":checked")) {
-                        var multimel = "input[name='mult" + val + "']";
-                        string mults = jQuery.Select(multimel).GetValue().Trim();
+                        string mults = jQuery.Select("input[name='mult" + val + "']").GetValue().Trim();
                         // A multiplier of the form "X<n>" borrows the multiplier of item n,
                         // allowing one quantity field to drive several items.
                         if (mults.CharAt(0) == 'X') mults = jQuery.Select("input[name='mult" + Number.ParseInt(mults.Substr(1)) + "']").GetValue().Trim();
@@ -156,8 +155,7 @@ namespace Webcaster {
                         // An empty multiplier field counts as 0, so the other items keep their
                         // price.
                         double m = Number.ParseFloat(String.IsNullOrEmpty(mults) ? "0" : mults);
-                        var total = hrs * m;
-                        min += total;
+                        hours += hrs * m;
                         QData.items[id] = new List<object>(id, m, hrs, txt);
                     }
                     else {
@@ -168,8 +166,8 @@ namespace Webcaster {
                 }
 
                 // The summed hours are priced at both hourly rates; 10 hours gives 460 and 550.
-                QData.min = Math.Round(min * MinRate);
-                QData.max = Math.Round(min * MaxRate);
+                QData.min = Math.Round(hours * MinRate);
+                QData.max = Math.Round(hours * MaxRate);
                 // build output
                 jQuery.Select("#TheQuote").Html(string.Format("${0} - ${1}", QData.min, QData.max));
             });
